@@ -1,0 +1,16 @@
+namespace Fentevia.LikeableWeb.FeedService.API
+{
+    public class LikeableWebNewsFeedVideo
+    {
+        /// <summary>
+        /// This has the same shape as LikeableWebNewsFeedPhoto, but the two types are kept apart.
+        /// </summary>
+        public string LinkUrl { get; set; }
+
+        public string Alt { get; set; }
+
+        public long Width { get; set; }
+
+        public long Height { get; set; }
+    }
+}

@@ -1,0 +1,89 @@
+namespace Fentevia.LikeableWeb.FeedService.Configurations
+{
+    using System;
+    using System.Data.Common;
+    using Fentevia.LikeableWeb.FeedService.Core.Services.Mail;
+
+
+    public class ConfigurationSettings
+    {
+        /// <summary>
+        /// Each network setting and the mail setup start filled so that the container can register
+        /// them as instances; the database factory starts null and must be set before the database
+        /// is resolved.
+        /// </summary>
+        public ConfigurationSettings()
+        {
+            InstagramSettings = new InstagramSettings();
+            FacebookSettings = new FacebookSettings();
+            YoutubeSettings = new YoutubeSettings();
+            MailSetup = new MailSetup();
+        }
+
+        public Func<DbConnection> InternalDatabaseConnectionFactoryMethod { get; set; }
+
+        public FacebookSettings FacebookSettings { get; set; }
+
+        public InstagramSettings InstagramSettings { get; set; }
+        
+        public YoutubeSettings YoutubeSettings { get; set; }
+
+        public MailSetup MailSetup { get; set; }
+    }
+
+    public class InstagramSettings
+    {
+        /// <summary>
+        /// The id, secret and redirect values are placeholders and have to be replaced in
+        /// configuration before calls to Instagram can authenticate.
+        /// </summary>
+        public InstagramSettings()
+        {
+            AppId = "YOUR_INSTAGRAM_APP_ID";
+            AppSecret = "YOUR_INSTAGRAM_APP_SECRET";
+            RedirectUri = "http://feedhost.example";
+            FetchLimit = 1000;
+            FetchByTagTimeSpan = TimeSpan.FromMinutes(1);
+        }
+
+        public string AppId { get; set; }
+
+        public string AppSecret { get; set; }
+
+        public string RedirectUri { get; set; }
+
+        public int FetchLimit { get; set; }
+
+        public TimeSpan FetchByTagTimeSpan { get; set; }
+    }
+
+    public class FacebookSettings
+    {
+        public FacebookSettings()
+        {
+            // These placeholder values have to be overwritten with the real Facebook app
+            // credentials.
+            AppId = "YOUR_FACEBOOK_APP_ID";
+            AppSecret = "YOUR_FACEBOOK_APP_SECRET";
+        }
+
+        public string AppId { get; set; }
+
+        public string AppSecret { get; set; }
+    }
+
+    public class YoutubeSettings
+    {
+        public YoutubeSettings()
+        {
+            // The placeholder key must be replaced before the YouTube Data API will accept
+            // requests.
+            ApiKey = "YOUR_YOUTUBE_API_KEY";
+            FetchLimit = 1000;
+        }
+
+        public string ApiKey { get; set; }
+
+        public int FetchLimit { get; set; }
+    }
+}
