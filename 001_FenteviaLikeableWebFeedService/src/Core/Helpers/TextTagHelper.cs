@@ -3,9 +3,9 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Helpers
     using System.Collections.Generic;
     using System.Linq;
 
-    public class TextTagHelper
+    public static class TextTagHelper
     {
-        public static string TagsToString(IEnumerable<string> tags)
+        public static string TagsToString(this IEnumerable<string> tags)
         {
             if (tags == null)
             {
@@ -37,7 +37,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Helpers
             return result;
         }
 
-        public static string RemoveTags(string caption)
+        public static string RemoveTags(this string caption)
         {
             //replaces a hash tag from a string
             if (!string.IsNullOrEmpty(caption))

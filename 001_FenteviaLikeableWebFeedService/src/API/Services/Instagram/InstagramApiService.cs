@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using FenteVia.LikeableWeb.Contract.Api;
 using FenteVia.LikeableWeb.Contract.NewsFeed;
 using FenteVia.LikeableWeb.Contract.Declarations;
 using Fentevia.LikeableWeb.FeedService.Data;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Fetch
 {
-    interface IYoutubeFetchClient
+    public interface IYoutubeFetchClient
     {
         /// <summary>
         /// Returns the uploads of the given channel, stopping once about limit videos are gathered.

@@ -1,9 +1,9 @@
-namespace Fentevia.LikeableWeb.FeedService.API
+namespace FenteVia.LikeableWeb.Contract.NewsFeed
 {
-    public class LikeableWebNewsFeedPhoto
+    public class NewsFeedVideo
     {
         /// <summary>
-        /// Width and Height are long and are not checked for zero or negative values here.
+        /// This has the same shape as NewsFeedPhoto, but the two types are kept apart.
         /// </summary>
         public string LinkUrl { get; set; }
 

@@ -1,6 +1,6 @@
-using Fentevia.LikeableWeb.FeedService.API.Declarations;
+using FenteVia.LikeableWeb.Contract.Declarations;
 
-namespace Fentevia.LikeableWeb.FeedService.API
+namespace FenteVia.LikeableWeb.Contract.NewsFeed
 {
     using System;
     using System.Collections.Generic;
@@ -8,17 +8,17 @@ namespace Fentevia.LikeableWeb.FeedService.API
     /// <summary>
     /// One stored news item, either a page post or a photo stream post; SourceSystem tells which.
     /// </summary>
-    public class LikeableWebNewsFeed
+    public class NewsFeed
     {
         /// <summary>
         /// Start the collections empty so a new item can be enumerated before any media or comments
         /// are added. The public setters can still replace them with null.
         /// </summary>
-        public LikeableWebNewsFeed()
+        public NewsFeed()
         {
-            Comments = new List<LikeableWebNewsFeedComment>();
-            Photos = new List<LikeableWebNewsFeedPhoto>();
-            Videos = new List<LikeableWebNewsFeedVideo>();
+            Comments = new List<NewsFeedComment>();
+            Photos = new List<NewsFeedPhoto>();
+            Videos = new List<NewsFeedVideo>();
         }
 
         public string LikeableWebFeedId { get; set; }
@@ -33,6 +33,11 @@ namespace Fentevia.LikeableWeb.FeedService.API
         /// Likes is a long, so large counts do not overflow.
         /// </summary>
         public long Likes { get; set; }
+        public long Dislikes { get; set; }
+        public long ViewCount { get; set; }
+        public string LocationName { get; set; }
+        public decimal? Latitude { get; set; }
+        public decimal? Longitude { get; set; }
         public string Href { get; set; }
         public string HrefTitle { get; set; }
         public string HrefDescription { get; set; }
@@ -45,8 +50,8 @@ namespace Fentevia.LikeableWeb.FeedService.API
         public DateTime Created { get; set; }
         public DateTime Updated { get; set; }
         public DateTime ServiceUpdated { get; set; }
-        public IEnumerable<LikeableWebNewsFeedComment> Comments { get; set; }
-        public IEnumerable<LikeableWebNewsFeedPhoto> Photos { get; set; }
-        public IEnumerable<LikeableWebNewsFeedVideo> Videos { get; set; }
+        public IEnumerable<NewsFeedComment> Comments { get; set; }
+        public IEnumerable<NewsFeedPhoto> Photos { get; set; }
+        public IEnumerable<NewsFeedVideo> Videos { get; set; }
     }
 }

@@ -1,9 +1,9 @@
-namespace Fentevia.LikeableWeb.FeedService.API
+namespace FenteVia.LikeableWeb.Contract.NewsFeed
 {
     /// <summary>
     /// Comment likes use long, as the item's Likes does.
     /// </summary>
-    public class LikeableWebNewsFeedComment
+    public class NewsFeedComment
     {
         public string Text { get; set; }
         

@@ -1,9 +1,9 @@
-namespace Fentevia.LikeableWeb.FeedService.API
+namespace FenteVia.LikeableWeb.Contract.NewsFeed
 {
-    public class LikeableWebNewsFeedVideo
+    public class NewsFeedPhoto
     {
         /// <summary>
-        /// This has the same shape as LikeableWebNewsFeedPhoto, but the two types are kept apart.
+        /// Width and Height are long and are not checked for zero or negative values here.
         /// </summary>
         public string LinkUrl { get; set; }
 

@@ -1,4 +1,4 @@
-namespace Fentevia.LikeableWeb.FeedService.API.Declarations
+namespace FenteVia.LikeableWeb.Contract.Declarations
 {
     public enum SourceSystem
     {
@@ -6,6 +6,7 @@ namespace Fentevia.LikeableWeb.FeedService.API.Declarations
         /// The explicit numbers keep each member's value fixed if members are reordered or added.
         /// </summary>
         Facebook = 0,
-        Instagram = 1
+        Instagram = 1,
+        Youtube = 2
     }
 }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Fentevia.LikeableWeb.FeedService.API.Declarations
+namespace FenteVia.LikeableWeb.Contract.Declarations
 {
     /// <summary>
     /// No member uses 1. Test with HasFlag or a bitwise AND, not with equality, when values are
