@@ -140,9 +140,7 @@ namespace FenteVia.MonitoringServices.Log
 
         public void LogCustomer(LogItemType logType, string message, string userId, string customerId, string customerName, Exception exception = null)
         {
-            // Passes LogMessageEntityType.Vendor, so customer entries carry the same entity type
-            // as vendor entries.
-            var logItemParam = GetEntityParams(message, userId, customerId, LogMessageEntityType.Vendor, customerName);
+            var logItemParam = GetEntityParams(message, userId, customerId, LogMessageEntityType.Customer, customerName);
 
             Log(logType, logItemParam, exception);
         }
@@ -210,8 +208,8 @@ namespace FenteVia.MonitoringServices.Log
                 // LogItemParam.Entity, which logItem.Entity also references.
                 if (logItemParam.Entity != null && !string.IsNullOrEmpty(logItemParam.Entity.EntityTypeName))
                 {
-                    // set Entity type to Unknown to indicated custom Entity type
-                    logItemParam.Entity.EntityType = LogMessageEntityType.Unknown;
+                    // set Entity type to SpecifiedByTypeName to indicate a custom Entity type
+                    logItemParam.Entity.EntityType = LogMessageEntityType.SpecifiedByTypeName;
                 }
 
 
@@ -253,7 +251,7 @@ namespace FenteVia.MonitoringServices.Log
                         // key among the int keys.
                         dict.Add("ENTITYTYPE", logItem.Entity.EntityType);
 
-                        if (logItem.Entity.EntityType == LogMessageEntityType.Unknown)
+                        if (logItem.Entity.EntityType == LogMessageEntityType.SpecifiedByTypeName)
                         {
                             dict.Add("ENTITYTYPENAME", logItem.Entity.EntityTypeName);
                         }
@@ -273,7 +271,7 @@ namespace FenteVia.MonitoringServices.Log
                         dict.Add("ENTITYID2", logItem.Entity2.EntityId);
                         dict.Add("ENTITYTYPE2", logItem.Entity2.EntityType);
 
-                        if (logItem.Entity2.EntityType == LogMessageEntityType.Unknown)
+                        if (logItem.Entity2.EntityType == LogMessageEntityType.SpecifiedByTypeName)
                         {
                             dict.Add("ENTITYTYPENAME2", logItem.Entity2.EntityTypeName);
                         }

@@ -3,8 +3,8 @@ using FenteVia.MonitoringServices.Contracts.Types;
 namespace FenteVia.MonitoringServices.Log.Models
 {
     /// <summary>
-    /// When EntityType is Unknown, EntityTypeName gives the written type name. VPLogger forces
-    /// Unknown whenever EntityTypeName is non-empty.
+    /// When EntityType is SpecifiedByTypeName, EntityTypeName gives the written type name.
+    /// VPLogger forces SpecifiedByTypeName whenever EntityTypeName is non-empty.
     /// </summary>
     public class LogItemEntity
     {
@@ -15,7 +15,7 @@ namespace FenteVia.MonitoringServices.Log.Models
         public LogMessageEntityType EntityType { get; set; }
 
         /// <summary>
-        /// Is used if LogMessageEntityType.Unknown resp. EntityType is set to Unknown
+        /// Is used if EntityType is set to LogMessageEntityType.SpecifiedByTypeName
         /// </summary>
         public string EntityTypeName { get; set; }
 
