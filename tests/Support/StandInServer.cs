@@ -47,18 +47,9 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Support
 
         public string Url => "http://127.0.0.1:" + Port + "/";
 
-        public static string RepositoryRoot
-        {
-            get
-            {
-                var directory = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(directory, "FenteVia.sln")))
-                {
-                    directory = Path.GetDirectoryName(directory);
-                }
-                return directory;
-            }
-        }
+        public static string RepositoryRoot => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourceFile()), "..", ".."));
+
+        private static string SourceFile([System.Runtime.CompilerServices.CallerFilePath] string path = null) => path;
 
         public void Dispose()
         {

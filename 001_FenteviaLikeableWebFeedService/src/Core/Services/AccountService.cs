@@ -1,3 +1,4 @@
+using System.Linq;
 using FenteVia.LikeableWeb.Contract;
 using Fentevia.LikeableWeb.FeedService.Data;
 using Fentevia.LikeableWeb.FeedService.Data.Entities;
@@ -17,9 +18,22 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services
             _likeableWebDatabase = likeableWebDatabase;
         }
 
+        /// <summary>
+        /// Adds the account when no row has its id yet, otherwise overwrites the whole row, then
+        /// saves.
+        /// </summary>
         public void Store(Account account)
         {
-            
+            if (_likeableWebDatabase.Accounts.Any(x => x.AccountId == account.AccountId))
+            {
+                _likeableWebDatabase.Attach(account);
+            }
+            else
+            {
+                _likeableWebDatabase.Add(account);
+            }
+
+            _likeableWebDatabase.SaveChanges();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Fentevia.LikeableWeb.FeedService.Data;
 using Fentevia.LikeableWeb.FeedService.Data.Entities;
 
@@ -16,8 +17,22 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services
             _likeableWebDatabase = likeableWebDatabase;
         }
 
+        /// <summary>
+        /// Adds the application when no row has its id yet, otherwise overwrites the whole row, then
+        /// saves.
+        /// </summary>
         public void Store(Application application)
         {
+            if (_likeableWebDatabase.Applications.Any(x => x.ApplicationId == application.ApplicationId))
+            {
+                _likeableWebDatabase.Attach(application);
+            }
+            else
+            {
+                _likeableWebDatabase.Add(application);
+            }
+
+            _likeableWebDatabase.SaveChanges();
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services
 
         /// <summary>
         /// Old tags are removed even when tags is null, so a null list clears the post's tags.
-        /// Duplicate names are stored once for each occurrence.
+        /// A name given more than once is stored once, since the name is part of the tag's key.
         /// </summary>
         public void StoreTags(Application application, string streamId, string feedMediaId, IEnumerable<String> tags)
         {
@@ -28,7 +28,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services
             // Then add new ones..
             if (tags != null)
             {
-                var tagEntities = tags.Select(tagName =>
+                var tagEntities = tags.Distinct(StringComparer.OrdinalIgnoreCase).Select(tagName =>
                                               new Tag
                                                   {
                                                       Application = application,
