@@ -71,9 +71,9 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Facebook.Fetch
                 {
                     q = new
                     {
-                        params1 = queries[0],
-                        params2 = queries[1],
-                        params3 = queries[2]
+                        query0 = queries[0],
+                        query1 = queries[1],
+                        query2 = queries[2]
                     }
                 });
 
