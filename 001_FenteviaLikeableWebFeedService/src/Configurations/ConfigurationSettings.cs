@@ -44,6 +44,9 @@ namespace Fentevia.LikeableWeb.FeedService.Configurations
             RedirectUri = "http://feedhost.example";
             FetchLimit = 1000;
             FetchByTagTimeSpan = TimeSpan.FromMinutes(1);
+            ApiUri = "https://api.instagram.com/v1";
+            AuthUri = "https://api.instagram.com/oauth";
+            WebUri = "https://instagram.com";
         }
 
         public string AppId { get; set; }
@@ -55,6 +58,15 @@ namespace Fentevia.LikeableWeb.FeedService.Configurations
         public int FetchLimit { get; set; }
 
         public TimeSpan FetchByTagTimeSpan { get; set; }
+
+        public string ApiUri { get; set; }
+
+        public string AuthUri { get; set; }
+
+        /// <summary>
+        /// The web site whose login and authorize forms the user login goes through.
+        /// </summary>
+        public string WebUri { get; set; }
     }
 
     public class FacebookSettings
@@ -85,5 +97,10 @@ namespace Fentevia.LikeableWeb.FeedService.Configurations
         public string ApiKey { get; set; }
 
         public int FetchLimit { get; set; }
+
+        /// <summary>
+        /// Base address of the YouTube Data API, ending in '/'; null means the library's own.
+        /// </summary>
+        public string ApiBaseUri { get; set; }
     }
 }

@@ -31,7 +31,7 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services.Youtube
             return this._likeableWebDatabase.YoutubeVideos
                 .Where(ytb => ytb.YoutubeStream.ApplicationId == applicationId)
                 .OrderBy(ytb => ytb.YoutubeCreated)
-                .Select(ytb => ytb.YoutubeCreated)
+                .Select(ytb => (DateTime?)ytb.YoutubeCreated)
                 .Take(1)
                 .FirstOrDefault();
         }
@@ -50,7 +50,7 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services.Youtube
                 {
                     SourceSystem = SourceSystem.Youtube,
                     Source = ytb.YoutubeStream.Name,
-                    LikeableWebFeedId = ytb.YoutubeStreamId,
+                    LikeableWebFeedId = ytb.YoutubeVideoId,
                     PostId = ytb.VideoId,
                     UserId = ytb.UserId,
                     UserName = ytb.UserName,
@@ -86,15 +86,14 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services.Youtube
         /// </summary>
         public NewsFeed GetNewsFeed(string applicationId, string likeableWebFeedId, bool onlyApproved = true)
         {
-            // Matches on YoutubeStreamId, which is also what is returned as LikeableWebFeedId; if
-            // a stream holds several videos, an arbitrary one of them is returned, since there is
-            // no ordering. Returns null when nothing matches.
-            return this._likeableWebDatabase.YoutubeVideos.Where(ytb => ytb.YoutubeStream.ApplicationId == applicationId && ytb.YoutubeStreamId == likeableWebFeedId)
+            // Matches on YoutubeVideoId, which is also what is returned as LikeableWebFeedId.
+            // Returns null when nothing matches.
+            return this._likeableWebDatabase.YoutubeVideos.Where(ytb => ytb.YoutubeStream.ApplicationId == applicationId && ytb.YoutubeVideoId == likeableWebFeedId)
               .Select(ytb => new NewsFeed
               {
                   SourceSystem = SourceSystem.Youtube,
                   Source = ytb.YoutubeStream.Name,
-                  LikeableWebFeedId = ytb.YoutubeStreamId,
+                  LikeableWebFeedId = ytb.YoutubeVideoId,
                   PostId = ytb.VideoId,
                   UserId = ytb.UserId,
                   UserName = ytb.UserName,

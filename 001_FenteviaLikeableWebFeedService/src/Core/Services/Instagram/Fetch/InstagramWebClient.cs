@@ -22,8 +22,6 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
     public class InstagramWebClient
     {
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-        private const string AuthUri =  "https://api.instagram.com/oauth";
-        private const string ApiUri = "https://api.instagram.com/v1";
         private readonly InstagramSettings _instagramSettings;
 
         public InstagramWebClient(InstagramSettings instagramSettings)
@@ -35,7 +33,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
         /// Goes through the OAuth authorize flow for one account and swaps the returned code for a
         /// token. Any failure is logged and returns null, and callers treat null as "no media".
         /// </summary>
-        private static AuthInfo GetAuthInfo(string authUri, string clientId, string redirectUri,
+        private static AuthInfo GetAuthInfo(string authUri, string webUri, string clientId, string redirectUri,
         InstagramConfig config, string username, string password)
         {
             try
@@ -62,8 +60,8 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
                 // Post to the login form
                 string referer =
                     string.Format(
-                        "https://instagram.com/accounts/login/?next=/oauth/authorize/%3Fclient_id%3D{0}%26redirect_uri%3D{1}%26response_type%3Dcode%26scope%3Dbasic",
-                        clientId, HttpUtility.UrlEncode(redirectUri));
+                        "{2}/accounts/login/?next=/oauth/authorize/%3Fclient_id%3D{0}%26redirect_uri%3D{1}%26response_type%3Dcode%26scope%3Dbasic",
+                        clientId, HttpUtility.UrlEncode(redirectUri), webUri);
 
                 var postData = new NameValueCollection
                                    {
@@ -86,8 +84,8 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
                 // Post to the authorize the login-authorize
                  referer =
                     string.Format(
-                        "https://instagram.com/oauth/authorize/?client_id={0}&redirect_uri={1}&response_type=code&scope=basic",
-                        clientId, redirectUri);
+                        "{2}/oauth/authorize/?client_id={0}&redirect_uri={1}&response_type=code&scope=basic",
+                        clientId, redirectUri, webUri);
 
                 var request = (HttpWebRequest)WebRequest.Create(referer);
                 // Redirects are turned off so that the Location header, which carries the code,
@@ -162,7 +160,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
         /// </summary>
         public List<Media> GetAllTagMedia(string tagName, int limit)
         {
-            var config = new InstagramConfig(ApiUri, AuthUri, _instagramSettings.AppId, _instagramSettings.AppSecret, _instagramSettings.RedirectUri);
+            var config = new InstagramConfig(_instagramSettings.ApiUri, _instagramSettings.AuthUri, _instagramSettings.AppId, _instagramSettings.AppSecret, _instagramSettings.RedirectUri);
             var subscription = new Unauthenticated(config);
 
             var mediaList = new List<Media>();
@@ -198,9 +196,9 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
         /// </summary>
         public List<Media> GetUserMedia(string login, string password, DateTime startTime, DateTime toTime, int limit)
         {
-            var config = new InstagramConfig(ApiUri, AuthUri, _instagramSettings.AppId, _instagramSettings.AppSecret, _instagramSettings.RedirectUri);
+            var config = new InstagramConfig(_instagramSettings.ApiUri, _instagramSettings.AuthUri, _instagramSettings.AppId, _instagramSettings.AppSecret, _instagramSettings.RedirectUri);
 
-            var userAuthInfo = GetAuthInfo(AuthUri, _instagramSettings.AppId, _instagramSettings.RedirectUri, config, login, password);
+            var userAuthInfo = GetAuthInfo(_instagramSettings.AuthUri, _instagramSettings.WebUri, _instagramSettings.AppId, _instagramSettings.RedirectUri, config, login, password);
 
             if (userAuthInfo == null)
             {

@@ -89,14 +89,12 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Store
                         if (isNewVideoObject)
                         {
                             _likeableWebDatabase.Add(youtubeVideo);
-                            // The stream id, not the video id, is added, once per video, so the
-                            // list can repeat the same id.
-                            storeResult.NewLikeableWebFeedIds.Add(youtubeVideo.YoutubeStreamId);
+                            storeResult.NewLikeableWebFeedIds.Add(youtubeVideo.YoutubeVideoId);
                         }
                         else
                         {
                             _likeableWebDatabase.Attach(youtubeVideo);
-                            storeResult.UpdatedLikeableWebFeedIds.Add(youtubeVideo.YoutubeStreamId);
+                            storeResult.UpdatedLikeableWebFeedIds.Add(youtubeVideo.YoutubeVideoId);
                         }
 
                         // Saved before storing tags so the video row exists first, and so a later
