@@ -32,7 +32,7 @@ namespace FenteVia.MonitoringServices.Log
             {
                 // Entries added by a different overload, for example one keyed by Type, never
                 // match a name lookup even if they name the same logger.
-                var item = LoggerHandlerList.FirstOrDefault(x => x.Name == name);
+                var item = LoggerHandlerList.FirstOrDefault(x => x.Name == name && x.Repository == null);
                 if (item == null)
                 {
                     item = new VPLogHandlerItem()
@@ -56,7 +56,7 @@ namespace FenteVia.MonitoringServices.Log
 
             lock (Locker)
             {
-                var item = LoggerHandlerList.FirstOrDefault(x => x.Type == type);
+                var item = LoggerHandlerList.FirstOrDefault(x => x.Type == type && x.Repository == null && x.Assembly == null);
                 if (item == null)
                 {
                     item = new VPLogHandlerItem()

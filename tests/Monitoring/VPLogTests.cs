@@ -39,16 +39,17 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Monitoring
             var repository = log4net.LogManager.CreateRepository("mon-" + Guid.NewGuid()).Name;
             var gets = new Func<IVPLog>[]
             {
-                () => VPLogManager.GetLogger("mon.cache"),
-                () => VPLogManager.GetLogger(typeof(VPLogTests)),
                 () => VPLogManager.GetLogger(repository, typeof(VPLogTests)),
                 () => VPLogManager.GetLogger(repository, "mon.cache"),
-                () => VPLogManager.GetLogger(typeof(VPLogTests).Assembly, typeof(VPLogTests))
+                () => VPLogManager.GetLogger(typeof(VPLogTests).Assembly, typeof(VPLogTests)),
+                () => VPLogManager.GetLogger("mon.cache"),
+                () => VPLogManager.GetLogger(typeof(VPLogTests))
             };
             var loggers = gets.Select(get => get()).ToList();
             Assert.All(loggers, log => Assert.False(log.IsNullLogger));
+            Assert.Equal(loggers.Count, loggers.Distinct().Count());
             Assert.Equal(loggers, gets.Select(get => get()));
-            Assert.Equal(repository, loggers[3].Logger.Repository.Name);
+            Assert.Equal(repository, loggers[1].Logger.Repository.Name);
 
             try
             {
@@ -62,7 +63,7 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Monitoring
 
                 ConfigurationManager.AppSettings.Set(NullLoggerSetting, "false");
                 VPLogManager.Configure();
-                Assert.Same(loggers[0], VPLogManager.GetLogger("mon.cache"));
+                Assert.Same(loggers[3], VPLogManager.GetLogger("mon.cache"));
 
                 ConfigurationManager.AppSettings.Set(NullLoggerSetting, "yes");
                 Assert.Throws<ArgumentException>(() => VPLogManager.Configure());
