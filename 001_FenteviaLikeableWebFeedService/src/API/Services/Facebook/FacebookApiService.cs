@@ -31,9 +31,10 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services.Facebook
                 .Where(fbf => fbf.FacebookPageStream.ApplicationId == applicationId)
                 .OrderBy(fbf => fbf.FacebookCreated)
                 .Take(1)
-                .Select(fbf => fbf.FacebookCreated);
+                .Select(fbf => (DateTime?)fbf.FacebookCreated);
             // FacebookCreated is taken in ascending order, so this returns the earliest post date
-            // for the application. When the application has no posts, the result is null.
+            // for the application. Projecting the nullable date makes the result null, not
+            // DateTime.MinValue, when the application has no posts.
             return fbFeed.FirstOrDefault();
         }
 

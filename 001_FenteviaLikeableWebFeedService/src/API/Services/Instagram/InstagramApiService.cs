@@ -30,7 +30,7 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services.Instagram
             return (from inst in _likeableWebDatabase.InstagramMedias
                     where inst.InstagramStream.ApplicationId == applicationId
                     orderby inst.InstagramCreated
-                    select inst.InstagramCreated).Take(1).FirstOrDefault();
+                    select (DateTime?)inst.InstagramCreated).Take(1).FirstOrDefault();
         }
 
         /// <summary>
