@@ -1,6 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the YouTube Data API v3 (python3 standard library only): channels by id, an uploads
-playlist's items paged by maxResults/pageToken, and videos by id, answered from its data file."""
+playlist's items paged by maxResults/pageToken, and videos by id (private ones left out), answered
+from its data file."""
 import argparse, json, os
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlparse
@@ -54,7 +55,8 @@ def videos(query, data):
     found = {v["id"]: v for v in data["videos"]}
     channels_by_id = {c["id"]: c for c in data["channels"]}
     items = []
-    for video in (found[i] for i in ids if i in found):
+    # A private or deleted upload stays in its playlist, but videos.list no longer returns it.
+    for video in (found[i] for i in ids if i in found and found[i].get("privacyStatus") != "private"):
         snippet = {k: video[k] for k in ("publishedAt", "channelId", "title", "description", "tags") if k in video}
         snippet["channelTitle"] = channels_by_id[video["channelId"]]["title"]
         items.append(pick({"id": video["id"], "snippet": snippet, "contentDetails": {"duration": video["duration"]},

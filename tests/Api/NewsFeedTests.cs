@@ -73,7 +73,7 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Api
             var result = _scope.Resolve<NewsFeedService>().GetNewsFeeds("app", 0);
 
             Assert.Equal(new[] { "f1", "m1", "f2", "f3" }, result.NewsFeeds.Select(f => f.LikeableWebFeedId));
-            Assert.Equal(Start.AddHours(3).AddMilliseconds(1).Ticks, result.NextStartTick);
+            Assert.Equal(Start.AddHours(3).AddMicroseconds(1).Ticks, result.NextStartTick);
         }
 
         [Fact]
@@ -91,7 +91,7 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Api
             var second = service.GetNewsFeeds("app", first.NextStartTick);
 
             Assert.Equal(new[] { "f1", "m1", "f2" }, first.NewsFeeds.Select(f => f.LikeableWebFeedId));
-            Assert.Equal(Start.AddHours(2).AddMilliseconds(1).Ticks, first.NextStartTick);
+            Assert.Equal(Start.AddHours(2).AddMicroseconds(1).Ticks, first.NextStartTick);
             Assert.Equal(new[] { "f3" }, second.NewsFeeds.Select(f => f.LikeableWebFeedId));
         }
 

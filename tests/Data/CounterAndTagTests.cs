@@ -3,6 +3,7 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Data
     using System;
     using System.Data.Common;
     using System.Linq;
+    using Fentevia.LikeableWeb.FeedService.Core.Helpers;
     using Fentevia.LikeableWeb.FeedService.Core.Services;
     using Fentevia.LikeableWeb.FeedService.Data;
     using Fentevia.LikeableWeb.FeedService.Data.Entities;
@@ -58,6 +59,12 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Data
                 tags.StoreTags(_application, "S1", "P1", null);
             }
             Assert.Empty(StoredTags());
+        }
+
+        [Fact]
+        public void CaptionToTags_TakesNoTagFromAHashFollowedByASpace()
+        {
+            Assert.Equal(new[] { "coffee" }, TagHelper.CaptionToTags("Good # morning #coffee"));
         }
 
         private string[] StoredTags()

@@ -57,6 +57,7 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Facebook
                 Assert.Equal(new[] { 2, 1, 0 }, feeds.Select(f => f.Comments.Count));
                 Assert.Equal(new[] { 2, 0, 0 }, feeds.Select(f => f.Photos.Count));
                 Assert.Equal("Old Town Square", feeds[1].LocationName);
+                Assert.Equal(new DateTime(2026, 1, 6, 8, 15, 0, DateTimeKind.Utc).ToLocalTime(), feeds[0].Created);
                 Assert.Equal(new[] { "coffee", "latteart", "newroast" }, db.Tags.Select(t => t.TagName).OrderBy(t => t));
                 Assert.Equal(new DateTime(2026, 1, 31), db.FacebookStreams.Single().SyncDate);
             }

@@ -212,7 +212,7 @@ namespace Fentevia.LikeableWeb.FeedService.Data
                     // convention is removed.
                     this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeStream` CHANGE COLUMN `Name` `Name` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");
 
-                    this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeVideo` CHANGE COLUMN `Name` `Name` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");
+                    this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeVideo` CHANGE COLUMN `UserName` `UserName` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");
                     this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeVideo` CHANGE COLUMN `Title` `Title` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");
                     this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeVideo` CHANGE COLUMN `Description` `Description` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");
                     this.Database.ExecuteSqlCommand("ALTER TABLE `likeablewebfeeddatabase`.`YoutubeVideo` CHANGE COLUMN `Tags` `Tags` LONGTEXT CHARACTER SET '" + charSet + "' NULL DEFAULT NULL;");

@@ -126,10 +126,9 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services
             if (newsFeedResult.Count > 0)
             {
                 var lastElement = newsFeedResult.Last().ServiceUpdated;
-                // Adding one millisecond moves the cursor past the last returned item, so it is
-                // not returned again. Items sharing a timestamp within that millisecond would also
-                // be passed over.
-                nextTick = new DateTime(lastElement.Ticks).AddMilliseconds(1).Ticks;
+                // Adding one microsecond, the resolution the dates are stored with, moves the
+                // cursor past the last returned item, so it is not returned again.
+                nextTick = new DateTime(lastElement.Ticks).AddMicroseconds(1).Ticks;
             }
             else
             {

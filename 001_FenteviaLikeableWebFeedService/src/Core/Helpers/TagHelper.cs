@@ -42,7 +42,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Helpers
 
                             // A tag ends at its first space; index 0 means "# x" and yields no
                             // tag.
-                            if (endOfTagIndex > 0)
+                            if (endOfTagIndex >= 0)
                             {
                                 var tag = arg.Substring(0, endOfTagIndex).TrimEnd();
 

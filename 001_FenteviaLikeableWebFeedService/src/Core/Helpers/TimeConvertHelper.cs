@@ -6,17 +6,16 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Helpers
     public class TimeConvertHelper
     {
         /// <summary>
-        /// Kind is Unspecified, and both conversions below read it as Central European time.
+        /// Kind is Unspecified: GMTUnixTimestampToLocalDateTime reads it as UTC, while
+        /// DateTimeToGMTUnixTimestamp only subtracts it.
         /// </summary>
         private static readonly DateTime UnixStartDate = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
         public static DateTime GMTUnixTimestampToLocalDateTime(double gmtUnixTimestamp)
         {
-            // FindSystemTimeZoneById throws when the time zone id is not installed on the host.
-            var timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById("Central European Standard Time");
-            var dateTime = TimeZoneInfo.ConvertTime(UnixStartDate, timeZoneInfo);
-            // Seconds are added to the epoch after it is shifted to Central European time, and the
-            // result is then moved to the server's local time.
+            var dateTime = DateTime.SpecifyKind(UnixStartDate, DateTimeKind.Utc);
+            // Seconds are added to the UTC epoch, and the result is then moved to the server's
+            // local time.
             dateTime = dateTime.AddSeconds(gmtUnixTimestamp).ToLocalTime();
             return dateTime;
         }

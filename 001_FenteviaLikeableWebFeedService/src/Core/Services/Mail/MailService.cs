@@ -36,7 +36,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Mail
             // does not match, stream is null and LinkedResource fails.
             using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Fentevia.LikeableWeb.FeedService.Core.Services.Mail.Resources.white_bg_logo_125.png"))
             {
-                var message = new MailMessage();
+                using var message = new MailMessage();
                 var linkedResources = new List<LinkedResource>();
 
                 message.From = new MailAddress(_mailSetup.FromEmail, _mailSetup.FromName);
@@ -101,7 +101,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Mail
 
                 // The stream must stay open until Send runs, so sending happens inside the using
                 // block.
-                var logo = new LinkedResource(stream, new System.Net.Mime.ContentType("image/jpeg"))
+                var logo = new LinkedResource(stream, new System.Net.Mime.ContentType("image/png"))
                 {
                     ContentId = "companylogo"
                 };
@@ -130,7 +130,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Mail
                 return;
             }
 
-            var smtpClient = new SmtpClient(_mailSetup.SmtpClient);
+            using var smtpClient = new SmtpClient(_mailSetup.SmtpClient);
 
             // A port of 0 leaves the SmtpClient default in place.
             if (_mailSetup.SmtpClientPort != 0)

@@ -97,17 +97,15 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Facebook.Store
                         if (isNewFeedObject)
                         {
                             _likeableWebDatabase.Add(facebookFeed);
-                            // The id is recorded before SaveChanges runs below.
-                            storeResult.NewLikeableWebFeedIds.Add(facebookFeed.FacebookFeedId);
                         }
                         else
                         {
                             _likeableWebDatabase.Attach(facebookFeed);
-                            storeResult.UpdatedLikeableWebFeedIds.Add(facebookFeed.FacebookFeedId);
                         }
                         // The post is saved before tags, comments and photos, which all refer to
-                        // it by FacebookFeedId.
+                        // it by FacebookFeedId. Its id is recorded only once it is saved.
                         _likeableWebDatabase.SaveChanges();
+                        (isNewFeedObject ? storeResult.NewLikeableWebFeedIds : storeResult.UpdatedLikeableWebFeedIds).Add(facebookFeed.FacebookFeedId);
 
 
                         //tags

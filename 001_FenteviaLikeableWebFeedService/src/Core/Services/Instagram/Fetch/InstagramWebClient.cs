@@ -108,10 +108,15 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
 
                 request.ContentLength = encodedBytes.Length;
 
-                var newStream = request.GetRequestStream();
-                newStream.Write(encodedBytes, 0, encodedBytes.Length);
-                var response = request.GetResponse();
-                var redirectUrl = response.Headers["Location"];
+                using (var newStream = request.GetRequestStream())
+                {
+                    newStream.Write(encodedBytes, 0, encodedBytes.Length);
+                }
+                string redirectUrl;
+                using (var response = request.GetResponse())
+                {
+                    redirectUrl = response.Headers["Location"];
+                }
 
                 // get the code from the response-url
                 tokenRe = redirectUri.Replace("http://", "") + @"\?code=(.+)";
@@ -164,9 +169,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
             var subscription = new Unauthenticated(config);
 
             var mediaList = new List<Media>();
-            // The count starts at 1, so the loop stops one item earlier than limit. For example,
-            // with limit 500 it stops once 499 items are counted.
-            int fetchedCount = 1;
+            int fetchedCount = 0;
             string nextMaxId = "";
 
             //Loop until paging has stopped
@@ -208,7 +211,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
             
             var user = new Authenticated(config, userAuthInfo);
 
-            int fetchedCount = 1;
+            int fetchedCount = 0;
             string nextMaxId = "";
 
             var mediaList = new List<Media>();

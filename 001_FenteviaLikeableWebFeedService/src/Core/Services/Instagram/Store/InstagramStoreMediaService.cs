@@ -91,18 +91,18 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Store
                         if (isNewEntity)
                         {
                             _likeableWebDatabase.Add(instagramMedia);
-                            storeResult.NewLikeableWebFeedIds.Add(instagramMedia.InstagramMediaId);
                         }
                         else
                         {
                             // Attach is used because the row came from this database rather than
                             // being added.
                             _likeableWebDatabase.Attach(instagramMedia);
-                            storeResult.UpdatedLikeableWebFeedIds.Add(instagramMedia.InstagramMediaId);
                         }
 
-                        // The media row must exist before tags and photos refer to it by id.
+                        // The media row must exist before tags and photos refer to it by id. Its id
+                        // is recorded only once it is saved.
                         _likeableWebDatabase.SaveChanges();
+                        (isNewEntity ? storeResult.NewLikeableWebFeedIds : storeResult.UpdatedLikeableWebFeedIds).Add(instagramMedia.InstagramMediaId);
 
                         // need to save media object - before append tags (reference constraints...)
                         _tagService.StoreTags(instagramMedia.InstagramStream.Application, 

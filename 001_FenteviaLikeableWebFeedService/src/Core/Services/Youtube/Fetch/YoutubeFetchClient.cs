@@ -55,8 +55,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Fetch
             var uploadPlaylistId = channel.ContentDetails.RelatedPlaylists.Uploads;
             // Empty token requests the first page; a null token from the API ends the loop.
             var nextPageToken = "";
-            // The limit is checked only before each page, so up to one page beyond it can be
-            // returned.
+            // The limit is checked before each page and after each video.
             while (nextPageToken != null && videos.Count < limit)
             {
                 var playListItemRequest = _service.PlaylistItems.List("snippet, contentDetails, status");
@@ -106,15 +105,13 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Fetch
                     }
                     else
                     {
-                        // One missing video aborts the whole channel fetch, discarding videos
-                        // already gathered.
-                        throw new Exception($"YoutubeFetchClient.GetAllVideosForUser() Missing data for videoListItem. Id = {videoRequest.Id}");
+                        // A deleted or private video has no data and is skipped.
+                        continue;
                     }
                     
  
-                    // Strictly greater, so the page is only cut after limit + 1 videos; the loop
-                    // above then stops.
-                    if (videos.Count > limit)
+                    // The page is cut once limit videos are gathered; the loop above then stops.
+                    if (videos.Count >= limit)
                     {
                         break;
                     }

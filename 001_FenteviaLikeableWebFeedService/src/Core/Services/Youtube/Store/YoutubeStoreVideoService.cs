@@ -89,17 +89,16 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Store
                         if (isNewVideoObject)
                         {
                             _likeableWebDatabase.Add(youtubeVideo);
-                            storeResult.NewLikeableWebFeedIds.Add(youtubeVideo.YoutubeVideoId);
                         }
                         else
                         {
                             _likeableWebDatabase.Attach(youtubeVideo);
-                            storeResult.UpdatedLikeableWebFeedIds.Add(youtubeVideo.YoutubeVideoId);
                         }
 
                         // Saved before storing tags so the video row exists first, and so a later
-                        // failure keeps earlier videos.
+                        // failure keeps earlier videos. Its id is recorded only once it is saved.
                         _likeableWebDatabase.SaveChanges();
+                        (isNewVideoObject ? storeResult.NewLikeableWebFeedIds : storeResult.UpdatedLikeableWebFeedIds).Add(youtubeVideo.YoutubeVideoId);
 
                         // Reads the stream's application through the navigation property of the
                         // saved entity.
