@@ -96,7 +96,7 @@ namespace FenteVia.MonitoringServices.Log
     public class VPNullLogger : IVPLog
     {
         /// <summary>
-        /// Static and separate from VPLogger's counter, and not synchronized.
+        /// Static and separate from VPLogger's counter.
         /// </summary>
         private static int _logCount;
 
@@ -207,7 +207,7 @@ namespace FenteVia.MonitoringServices.Log
         private void Log()
         {
             // log call is nothing to do...
-            _logCount++;
+            System.Threading.Interlocked.Increment(ref _logCount);
         }
     }
 }

@@ -16,7 +16,6 @@ namespace FenteVia.MonitoringServices.Log
     {
         /// <summary>
         /// Static, so the count is shared by every VPLogger in the process, not kept per instance.
-        /// The increment is not synchronized.
         /// </summary>
         private static int _logCount;
         private readonly ILog _logger;
@@ -218,19 +217,22 @@ namespace FenteVia.MonitoringServices.Log
                 // as Entity also show up in stored items.
                 if (UseDebugLogList)
                 {
-                    _logItems.Add(new VPLogItem
+                    lock (_logItems)
                     {
-                        CreateDateUtc = DateTime.UtcNow,
-                        LogType = logType,
-                        LogItem = logItem,
-                        Exception = exception
-                    });
+                        _logItems.Add(new VPLogItem
+                        {
+                            CreateDateUtc = DateTime.UtcNow,
+                            LogType = logType,
+                            LogItem = logItem,
+                            Exception = exception
+                        });
+                    }
                 }
 
                 if (EnableLogToLog4Net)
                 {
-                    // Keys must match LogKeyDefinitions. Custom properties are added last, so a
-                    // property named like a built-in key, for example USERID, throws on Add.
+                    // Keys must match LogKeyDefinitions. Custom properties are set last, so a
+                    // property named like a built-in key, for example USERID, replaces its value.
                     var dict = new Dictionary<string, object>();
 
                     // UserName is written only when UserId is also present.
@@ -313,7 +315,7 @@ namespace FenteVia.MonitoringServices.Log
 
                     foreach (var property in logItem.Properties)
                     {
-                        dict.Add(property.Key, property.Value);
+                        dict[property.Key] = property.Value;
                     }
 
                     // The context is cleared first so values from this thread's previous entry do
@@ -356,7 +358,7 @@ namespace FenteVia.MonitoringServices.Log
 
                 // Counted only when no exception occurred, including when log4net output is
                 // switched off.
-                _logCount++;
+                System.Threading.Interlocked.Increment(ref _logCount);
             }
             catch (Exception e)
             {
@@ -391,7 +393,10 @@ namespace FenteVia.MonitoringServices.Log
         {
             if (UseDebugLogList)
             {
-                _logItems.Clear();
+                lock (_logItems)
+                {
+                    _logItems.Clear();
+                }
             }
             else
             {

@@ -144,9 +144,8 @@ namespace Fentevia.LikeableWeb.FeedService.Tests.Monitoring
             log.Info(VPLogManager.CreateParams("clash", new LogItemUser { UserId = "u" }, properties: new Dictionary<string, object> { { "USERID", "other" } }));
 
             var events = memory.GetEvents();
-            Assert.Equal(new object[] { LogMessageEntityType.SpecifiedByTypeName, "Shop", Level.Warn },
-                new[] { events[0].Properties["ENTITYTYPE"], events[0].Properties["ENTITYTYPENAME"], events[1].Level });
-            Assert.IsType<ArgumentException>(events[1].ExceptionObject);
+            Assert.Equal(new object[] { LogMessageEntityType.SpecifiedByTypeName, "Shop", Level.Info, "clash", "other" },
+                new[] { events[0].Properties["ENTITYTYPE"], events[0].Properties["ENTITYTYPENAME"], events[1].Level, events[1].MessageObject, events[1].Properties["USERID"] });
             Assert.Throws<ArgumentException>(() => log.GetLogItems());
         }
     }
