@@ -15,4 +15,4 @@ export FACEBOOK_GRAPH_URL=http://127.0.0.1:8711/
 database="mariadb -h 127.0.0.1 -P 3406 -u likeableweb -plikeableweb likeablewebfeeddatabase"
 (until $database -e "SELECT 1 FROM YoutubeStream LIMIT 0" 2>/dev/null; do sleep 2; done
  $database < "$root/stubs/sample-streams.sql") &
-dotnet run --project "$root/001_FenteviaLikeableWebFeedService/src"
+dotnet run --project "$root/src/Fentevia.LikeableWeb.FeedService"
