@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using log4net;
 using FenteVia.MonitoringServices.Contracts.Types;
+using FenteVia.MonitoringServices.Log.Constants;
 using FenteVia.MonitoringServices.Log.Models;
 using FenteVia.MonitoringServices.Log.Types;
 
@@ -231,60 +232,60 @@ namespace FenteVia.MonitoringServices.Log
 
                 if (EnableLogToLog4Net)
                 {
-                    // Keys must match LogKeyDefinitions. Custom properties are set last, so a
+                    // Keys come from LogKeyDefinitions. Custom properties are set last, so a
                     // property named like a built-in key, for example USERID, replaces its value.
                     var dict = new Dictionary<string, object>();
 
                     // UserName is written only when UserId is also present.
                     if (logItem.User != null && !string.IsNullOrEmpty(logItem.User.UserId))
                     {
-                        dict.Add("USERID", logItem.User.UserId);
+                        dict.Add(LogKeyDefinitions.UserId, logItem.User.UserId);
 
                         if (!string.IsNullOrEmpty(logItem.User.UserName))
                         {
-                            dict.Add("USERNAME", logItem.User.UserName);
+                            dict.Add(LogKeyDefinitions.UserName, logItem.User.UserName);
                         }
                     }
 
                     if (logItem.Entity != null && !string.IsNullOrEmpty(logItem.Entity.EntityId))
                     {
-                        dict.Add("ENTITYID", logItem.Entity.EntityId);
+                        dict.Add(LogKeyDefinitions.EntityId, logItem.Entity.EntityId);
                         // The enum value is stored and not its name; LogKeyDefinitions lists this
                         // key among the int keys.
-                        dict.Add("ENTITYTYPE", logItem.Entity.EntityType);
+                        dict.Add(LogKeyDefinitions.EntityType, logItem.Entity.EntityType);
 
                         if (logItem.Entity.EntityType == LogMessageEntityType.SpecifiedByTypeName)
                         {
-                            dict.Add("ENTITYTYPENAME", logItem.Entity.EntityTypeName);
+                            dict.Add(LogKeyDefinitions.EntityTypeName, logItem.Entity.EntityTypeName);
                         }
                         else
                         {
-                            dict.Add("ENTITYTYPENAME", logItem.Entity.EntityType.ToString());
+                            dict.Add(LogKeyDefinitions.EntityTypeName, logItem.Entity.EntityType.ToString());
                         }
 
                         if (!string.IsNullOrEmpty(logItem.Entity.EntityValueName))
                         {
-                            dict.Add("ENTITYVALUENAME", logItem.Entity.EntityValueName);
+                            dict.Add(LogKeyDefinitions.EntityValueName, logItem.Entity.EntityValueName);
                         }
                     }
 
                     if (logItem.Entity2 != null && !string.IsNullOrEmpty(logItem.Entity2.EntityId))
                     {
-                        dict.Add("ENTITYID2", logItem.Entity2.EntityId);
-                        dict.Add("ENTITYTYPE2", logItem.Entity2.EntityType);
+                        dict.Add(LogKeyDefinitions.EntityId2, logItem.Entity2.EntityId);
+                        dict.Add(LogKeyDefinitions.EntityType2, logItem.Entity2.EntityType);
 
                         if (logItem.Entity2.EntityType == LogMessageEntityType.SpecifiedByTypeName)
                         {
-                            dict.Add("ENTITYTYPENAME2", logItem.Entity2.EntityTypeName);
+                            dict.Add(LogKeyDefinitions.EntityTypeName2, logItem.Entity2.EntityTypeName);
                         }
                         else
                         {
-                            dict.Add("ENTITYTYPENAME2", logItem.Entity2.EntityType.ToString());
+                            dict.Add(LogKeyDefinitions.EntityTypeName2, logItem.Entity2.EntityType.ToString());
                         }
 
                         if (!string.IsNullOrEmpty(logItem.Entity2.EntityValueName))
                         {
-                            dict.Add("ENTITYVALUENAME2", logItem.Entity2.EntityValueName);
+                            dict.Add(LogKeyDefinitions.EntityValueName2, logItem.Entity2.EntityValueName);
                         }
                     }
 
@@ -294,23 +295,23 @@ namespace FenteVia.MonitoringServices.Log
                     {
                         if (!string.IsNullOrEmpty(logItem.Url.RawUrl))
                         {
-                            dict.Add("RAWURL", logItem.Url.RawUrl);
+                            dict.Add(LogKeyDefinitions.RawUrl, logItem.Url.RawUrl);
                         }
 
                         if (!string.IsNullOrEmpty(logItem.Url.AbsoluteUri))
                         {
-                            dict.Add("ABSOLUTEURI", logItem.Url.AbsoluteUri);
+                            dict.Add(LogKeyDefinitions.AbsoluteUri, logItem.Url.AbsoluteUri);
                         }
                     }
 
                     if (!string.IsNullOrEmpty(logItem.AdditionalInformation))
                     {
-                        dict.Add("ADDITIONALINFORMATION", logItem.AdditionalInformation);
+                        dict.Add(LogKeyDefinitions.AdditionalInformation, logItem.AdditionalInformation);
                     }
 
                     if (!string.IsNullOrEmpty(logItem.HearbeatMessage))
                     {
-                        dict.Add("HEARTBEAT", logItem.HearbeatMessage);
+                        dict.Add(LogKeyDefinitions.Heartbeat, logItem.HearbeatMessage);
                     }
 
                     foreach (var property in logItem.Properties)

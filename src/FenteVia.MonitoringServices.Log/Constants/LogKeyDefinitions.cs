@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace FenteVia.MonitoringServices.Log.Constants
 {
     /// <summary>
-    /// These must match the literal keys VPLogger puts into the log4net context.
+    /// The keys VPLogger puts into the log4net context.
     /// </summary>
     public class LogKeyDefinitions
     {
