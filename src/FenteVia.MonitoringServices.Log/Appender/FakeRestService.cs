@@ -39,7 +39,7 @@ namespace FenteVia.MonitoringServices.Log.Appender
             System.Threading.Thread.Sleep(20);
             // Serializing exercises JSON conversion so that serialization errors surface even
             // though the result is unused.
-            var s = JsonConvert.SerializeObject(logMessage);
+            JsonConvert.SerializeObject(logMessage);
 
             return new RestResult
             {
@@ -57,7 +57,7 @@ namespace FenteVia.MonitoringServices.Log.Appender
 
             // heavy load on sending messages
             System.Threading.Thread.Sleep(20);
-            var s = JsonConvert.SerializeObject(logMessageList);
+            JsonConvert.SerializeObject(logMessageList);
 
             return new RestResult {
                 IsSuccess = true,
@@ -74,7 +74,7 @@ namespace FenteVia.MonitoringServices.Log.Appender
             
             // heavy load on sending messages
             System.Threading.Thread.Sleep(20);
-            var s = JsonConvert.SerializeObject(heartbeatMessage);
+            JsonConvert.SerializeObject(heartbeatMessage);
             return new RestResult
             {
                 IsSuccess = true,
