@@ -43,10 +43,10 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services
                 {
                     // Each new post is read back through the news feed service, so the mail shows
                     // the stored data rather than the fetched data.
-                    var nf = _newsFeedService.GetNewsFeed(result.ApplicationId, likeableWebFeedId, result.SourceSystem, true);
-                    var d = GetDictionaryFromNewsFeed(count, nf);
+                    var newsFeed = _newsFeedService.GetNewsFeed(result.ApplicationId, likeableWebFeedId, result.SourceSystem, true);
+                    var tableRows = GetDictionaryFromNewsFeed(count, newsFeed);
 
-                    foreach (var keyValuePair in d)
+                    foreach (var keyValuePair in tableRows)
                     {
                         mail.TableRows.Add(keyValuePair.Key, keyValuePair.Value);
                     }

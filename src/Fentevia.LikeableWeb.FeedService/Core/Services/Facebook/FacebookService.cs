@@ -42,10 +42,10 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Facebook
         /// </summary>
         public void FetchAndStoreTick()
         {
-            var res = _likeableWebDatabase.FacebookStreams.Select(i => i.FacebookPageStreamId).ToList();
-            foreach (var item in res)
+            var facebookPageStreamIds = _likeableWebDatabase.FacebookStreams.Select(i => i.FacebookPageStreamId).ToList();
+            foreach (var facebookPageStreamId in facebookPageStreamIds)
             {
-                FetchAndStoreUsingStreamId(item);
+                FetchAndStoreUsingStreamId(facebookPageStreamId);
             }
         }
 

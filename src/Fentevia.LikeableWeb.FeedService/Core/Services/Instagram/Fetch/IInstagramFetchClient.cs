@@ -12,6 +12,6 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
         /// <summary>
         /// The third and fourth arguments are the start and end of the fetch window.
         /// </summary>
-        List<InstagramFetchMedia> GetMediaForUser(string userName, string password, System.DateTime syncDate, System.DateTime dateTime, int limit = 500);
+        List<InstagramFetchMedia> GetMediaForUser(string login, string password, System.DateTime fromDate, System.DateTime toDate, int limit = 500);
     }
 }

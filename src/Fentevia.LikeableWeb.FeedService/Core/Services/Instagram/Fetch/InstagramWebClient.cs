@@ -128,9 +128,9 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Fetch
                 var info = oauth.RequestToken(code);
                 return info;
             }
-            catch (Exception f)
+            catch (Exception ex)
             {
-                Log.Error("InstagramClient.GetAuthInfo throwed exception", f);
+                Log.Error("InstagramClient.GetAuthInfo throwed exception", ex);
                 return null;
             }
         }

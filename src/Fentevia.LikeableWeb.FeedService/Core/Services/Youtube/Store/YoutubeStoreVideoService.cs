@@ -108,16 +108,16 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Store
             }
             catch (DbEntityValidationException ex)
             {
-                var sb = "";
+                var message = "";
                 foreach (var validationErrors in ex.EntityValidationErrors)
                 {
-                    sb += validationErrors.Entry.Entity.GetType().Name + " ";
+                    message += validationErrors.Entry.Entity.GetType().Name + " ";
                     foreach (var validationError in validationErrors.ValidationErrors)
                     {
-                        sb += validationError.PropertyName + " " + validationError.ErrorMessage + " ";
+                        message += validationError.PropertyName + " " + validationError.ErrorMessage + " ";
                     }
                 }
-                Log.Error(sb, ex);
+                Log.Error(message, ex);
             }
             catch (DbUpdateException ex)
             {
