@@ -128,7 +128,7 @@ namespace Fentevia.LikeableWeb.FeedService.API.Services
                 var lastElement = newsFeedResult.Last().ServiceUpdated;
                 // Adding one microsecond, the resolution the dates are stored with, moves the
                 // cursor past the last returned item, so it is not returned again.
-                nextTick = new DateTime(lastElement.Ticks).AddMicroseconds(1).Ticks;
+                nextTick = lastElement.AddMicroseconds(1).Ticks;
             }
             else
             {

@@ -52,9 +52,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Facebook.Fetch
         private FacebookClient GenerateFacebookClient()
         {
             var facebookClient = new FacebookClient();
-            {
-                facebookClient.AccessToken = GetAccessToken(facebookClient);
-            }
+            facebookClient.AccessToken = GetAccessToken(facebookClient);
 
             return facebookClient;
         }

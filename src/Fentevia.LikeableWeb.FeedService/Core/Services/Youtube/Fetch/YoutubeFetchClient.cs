@@ -130,8 +130,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Youtube.Fetch
             if (_service == null)
             {
                 var servicePara = new BaseClientService.Initializer() { ApiKey = _youtubeSetting.ApiKey, ApplicationName = GetType().ToString(), BaseUri = _youtubeSetting.ApiBaseUri };
-                var service = new YouTubeService(servicePara);
-                _service = service;
+                _service = new YouTubeService(servicePara);
             }
             return _service;
         }
