@@ -3,7 +3,7 @@ namespace Fentevia.LikeableWeb.FeedService.Core.Services.Facebook.Fetch
     public class FacebookFetchProfile
     {
         /// <summary>
-        /// This is a long, but LikeableWebNewsFeed.UserId is a string, so it must be converted when
+        /// This is a long, but NewsFeed.UserId is a string, so it must be converted when
         /// copied.
         /// </summary>
         public long UserId { get; set; }

@@ -1,7 +1,7 @@
 namespace Fentevia.LikeableWeb.FeedService.Core.Services.Instagram.Declarations
 {
     /// <summary>
-    /// The user fields copied from an InstagramSharp media item.
+    /// The user fields copied from an InstaSharp media item.
     /// </summary>
     public class InstagramUser
     {
